@@ -87,7 +87,7 @@ namespace MSWinsockExample
             receiver.Arrived = 0;
         }
 
-        private static int UnusedPort()
+        public static int UnusedPort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -96,7 +96,7 @@ namespace MSWinsockExample
             return port;
         }
 
-        private static void Wait(Func<bool> done)
+        public static void Wait(Func<bool> done)
         {
             for (int i = 0; i < 500 && !done(); i++)
             {

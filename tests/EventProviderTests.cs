@@ -1,19 +1,15 @@
 /*
- * One test per job of the library, run through the event provider as a caller creates it, against
- * stand-in controls on a free loopback port.
+ * One test per job of the library, run through the event provider as the example creates it,
+ * against stand-in controls on a free loopback port.
  */
 namespace MSWinsockLib.Tests
 {
     using System;
     using System.Collections.Generic;
-    using System.Net;
-    using System.Net.Sockets;
-    using System.Reflection;
-    using System.Runtime.InteropServices;
     using System.Text;
-    using System.Threading;
     using MSWinsockLib;
     using MSWinsockLib.Stubs;
+    using static MSWinsockExample.Program;
     using Xunit;
 
     public sealed class EventProviderTests : IDisposable
@@ -141,30 +137,6 @@ namespace MSWinsockLib.Tests
             Wait(() => this.accepted.State == StateConstants.sckClosing);
             Assert.DoesNotContain("data", this.seen);
             Assert.DoesNotContain("close", this.seen);
-        }
-
-        private static DMSWinsockControlEvents_Event Provider(object control)
-        {
-            ComEventInterfaceAttribute attribute = (ComEventInterfaceAttribute) Attribute.GetCustomAttribute(typeof(DMSWinsockControlEvents_Event), typeof(ComEventInterfaceAttribute));
-            return (DMSWinsockControlEvents_Event) Activator.CreateInstance(attribute.EventProvider, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { control }, null);
-        }
-
-        private static int UnusedPort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint) listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private static void Wait(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
-            {
-                Thread.Sleep(10);
-            }
-            Assert.True(done());
         }
 
         private void Connect()
