@@ -79,9 +79,9 @@ namespace MSWinsockLib
             Monitor.Enter(this);
             try
             {
-                // Count is read once before any removal; it is still a valid loop bound because
-                // the loop breaks right after its single RemoveAt.
-                int count = this.m_aEventSinkHelpers.Count;
+                // Count is read once before any removal, and is 0 while no helper list exists; it is
+                // still a valid loop bound because the loop breaks right after its single RemoveAt.
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     DMSWinsockControlEvents_SinkHelper helper = (DMSWinsockControlEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -150,7 +150,7 @@ namespace MSWinsockLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     DMSWinsockControlEvents_SinkHelper helper = (DMSWinsockControlEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -209,7 +209,7 @@ namespace MSWinsockLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     DMSWinsockControlEvents_SinkHelper helper = (DMSWinsockControlEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -268,7 +268,7 @@ namespace MSWinsockLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     DMSWinsockControlEvents_SinkHelper helper = (DMSWinsockControlEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -327,7 +327,7 @@ namespace MSWinsockLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     DMSWinsockControlEvents_SinkHelper helper = (DMSWinsockControlEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -387,7 +387,7 @@ namespace MSWinsockLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     DMSWinsockControlEvents_SinkHelper helper = (DMSWinsockControlEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -446,7 +446,7 @@ namespace MSWinsockLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     DMSWinsockControlEvents_SinkHelper helper = (DMSWinsockControlEvents_SinkHelper) this.m_aEventSinkHelpers[i];

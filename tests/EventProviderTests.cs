@@ -6,6 +6,7 @@ namespace MSWinsockLib.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.Net.Sockets;
     using System.Text;
     using MSWinsockLib;
     using MSWinsockLib.Stubs;
@@ -66,6 +67,9 @@ namespace MSWinsockLib.Tests
             this.client.Connect("127.0.0.1", UnusedPort());
             Wait(() => number != 0);
             Assert.Equal((short) ErrorConstants.sckConnectionRefused, number);
+            Assert.Equal(
+                new[] { (int) SocketError.InProgress, (int) SocketError.AlreadyInProgress, (int) SocketError.NotSocket, (int) SocketError.MessageSize, (int) SocketError.ProtocolNotSupported },
+                new[] { (int) ErrorConstants.sckInProgress, (int) ErrorConstants.sckAlreadyComplete, (int) ErrorConstants.sckNotSocket, (int) ErrorConstants.sckMsgTooBig, (int) ErrorConstants.sckPortNotSupported });
             Assert.Equal("rewritten", description);
             Assert.True(cancelDisplay);
         }
@@ -110,10 +114,11 @@ namespace MSWinsockLib.Tests
         }
 
         [Fact]
-        public void RemovingTheLastHandlerLetsTheNextAddStartOverAndRemovingOneOfTwoKeepsTheOther()
+        public void RemovingBeforeAnyAddOrTheLastHandlerLetsTheNextAddStartOverAndRemovingOneOfTwoKeepsTheOther()
         {
             DMSWinsockControlEvents_DataArrivalEventHandler first = total => this.Seen("first " + total);
             DMSWinsockControlEvents_DataArrivalEventHandler second = total => this.Seen("second " + total);
+            this.acceptedEvents.DataArrival -= first;
             this.acceptedEvents.DataArrival += first;
             this.acceptedEvents.DataArrival -= first;
             this.acceptedEvents.DataArrival += first;
