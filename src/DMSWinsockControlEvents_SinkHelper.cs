@@ -36,11 +36,11 @@ namespace MSWinsockLib
             }
         }
 
-        public void SendProgress(int a, int b)
+        public void SendProgress(int bytesSent, int bytesRemaining)
         {
             if (this.m_SendProgressDelegate != null)
             {
-                this.m_SendProgressDelegate(a, b);
+                this.m_SendProgressDelegate(bytesSent, bytesRemaining);
             }
         }
 
@@ -52,11 +52,11 @@ namespace MSWinsockLib
             }
         }
 
-        public void ConnectionRequest(int a)
+        public void ConnectionRequest(int requestID)
         {
             if (this.m_ConnectionRequestDelegate != null)
             {
-                this.m_ConnectionRequestDelegate(a);
+                this.m_ConnectionRequestDelegate(requestID);
             }
         }
 
@@ -68,23 +68,23 @@ namespace MSWinsockLib
             }
         }
 
-        public void DataArrival(int a)
+        public void DataArrival(int bytesTotal)
         {
             if (this.m_DataArrivalDelegate != null)
             {
-                this.m_DataArrivalDelegate(a);
+                this.m_DataArrivalDelegate(bytesTotal);
             }
         }
 
         /// <summary>
-        /// b and g are passed by ref, so a handler's changes to the description and the cancel flag
-        /// are written back to the caller.
+        /// Description and CancelDisplay are passed by ref, so a handler's changes to them are
+        /// written back to the caller.
         /// </summary>
-        public void Error(short a, ref string b, int c, string d, string e, int f, ref bool g)
+        public void Error(short Number, ref string Description, int Scode, string Source, string HelpFile, int HelpContext, ref bool CancelDisplay)
         {
             if (this.m_ErrorDelegate != null)
             {
-                this.m_ErrorDelegate(a, ref b, c, d, e, f, ref g);
+                this.m_ErrorDelegate(Number, ref Description, Scode, Source, HelpFile, HelpContext, ref CancelDisplay);
             }
         }
 
