@@ -31,19 +31,17 @@ namespace MSWinsockLib
         private UCOMIConnectionPoint m_ConnectionPoint;
 
         /// <summary>
-        /// Builds the interface ID from a fixed byte array, asks the container for the matching
+        /// Takes the interface ID from DMSWinsockControlEvents, asks the container for the matching
         /// connection point and starts an empty helper list. It is called only from add_ methods,
         /// under the lock, while the connection point is null: on the first subscription and again
         /// after the last handler is removed.
         /// </summary>
         private void Init()
         {
-            UCOMIConnectionPoint ppCP = null;
-            Guid riid = new Guid(new byte[] { 0x93, 0xd8, 0x8d, 0x24, 0x45, 0xbb, 0xcf, 0x11, 0x9a, 0xbc, 0, 0x80, 0xc7, 0xe7, 0xb7, 0x8d });
+            Guid riid = typeof(DMSWinsockControlEvents).GUID;
             // A failing lookup throws here, and the exception leaves the calling add_ method
             // through its finally block with no helper recorded.
-            this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out ppCP);
-            this.m_ConnectionPoint = (UCOMIConnectionPoint) ppCP;
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out this.m_ConnectionPoint);
             this.m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -59,12 +57,10 @@ namespace MSWinsockLib
                     this.Init();
                 }
                 DMSWinsockControlEvents_SinkHelper helper = new DMSWinsockControlEvents_SinkHelper();
-                int pdwCookie = 0;
                 // Advise runs before the delegate is set; an event arriving in between finds a
                 // null field, and the helper ignores it. If Advise throws, the helper is never
                 // added to the list.
-                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
-                helper.m_dwCookie = pdwCookie;
+                this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
                 helper.m_SendCompleteDelegate = h;
                 this.m_aEventSinkHelpers.Add(helper);
             }
@@ -129,9 +125,7 @@ namespace MSWinsockLib
                     this.Init();
                 }
                 DMSWinsockControlEvents_SinkHelper helper = new DMSWinsockControlEvents_SinkHelper();
-                int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
-                helper.m_dwCookie = pdwCookie;
+                this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
                 helper.m_SendProgressDelegate = h;
                 this.m_aEventSinkHelpers.Add(helper);
             }
@@ -188,9 +182,7 @@ namespace MSWinsockLib
                     this.Init();
                 }
                 DMSWinsockControlEvents_SinkHelper helper = new DMSWinsockControlEvents_SinkHelper();
-                int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
-                helper.m_dwCookie = pdwCookie;
+                this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
                 helper.m_CloseDelegate = h;
                 this.m_aEventSinkHelpers.Add(helper);
             }
@@ -248,9 +240,7 @@ namespace MSWinsockLib
                     this.Init();
                 }
                 DMSWinsockControlEvents_SinkHelper helper = new DMSWinsockControlEvents_SinkHelper();
-                int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
-                helper.m_dwCookie = pdwCookie;
+                this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
                 helper.m_ConnectionRequestDelegate = h;
                 this.m_aEventSinkHelpers.Add(helper);
             }
@@ -306,9 +296,7 @@ namespace MSWinsockLib
                     this.Init();
                 }
                 DMSWinsockControlEvents_SinkHelper helper = new DMSWinsockControlEvents_SinkHelper();
-                int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
-                helper.m_dwCookie = pdwCookie;
+                this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
                 helper.m_ConnectDelegate = h;
                 this.m_aEventSinkHelpers.Add(helper);
             }
@@ -366,9 +354,7 @@ namespace MSWinsockLib
                     this.Init();
                 }
                 DMSWinsockControlEvents_SinkHelper helper = new DMSWinsockControlEvents_SinkHelper();
-                int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
-                helper.m_dwCookie = pdwCookie;
+                this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
                 helper.m_DataArrivalDelegate = h;
                 this.m_aEventSinkHelpers.Add(helper);
             }
@@ -425,9 +411,7 @@ namespace MSWinsockLib
                     this.Init();
                 }
                 DMSWinsockControlEvents_SinkHelper helper = new DMSWinsockControlEvents_SinkHelper();
-                int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
-                helper.m_dwCookie = pdwCookie;
+                this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
                 helper.m_ErrorDelegate = h;
                 this.m_aEventSinkHelpers.Add(helper);
             }
