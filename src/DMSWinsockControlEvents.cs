@@ -14,7 +14,7 @@ namespace MSWinsockLib
     /// than by vtable slot; declaration order does not matter, but the DispIds must match what the
     /// control sends.
     /// </summary>
-    [Guid("248DD893-BB45-11cf-9ABC-0080C7E7B78D"), TypeLibType((short) 0x1010), DefaultMember("DataArrival"), ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [Guid("248DD893-BB45-11cf-9ABC-0080C7E7B78D"), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable), DefaultMember("DataArrival"), ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface DMSWinsockControlEvents
     {
         /// <summary>

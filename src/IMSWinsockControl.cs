@@ -9,10 +9,10 @@ namespace MSWinsockLib
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [DefaultMember("_RemoteHost"), Guid("248dd892-bb45-11cf-9abc-0080c7e7b78d"), ComImport, TypeLibType((short) 0x10d0)]
+    [DefaultMember("_RemoteHost"), Guid("248dd892-bb45-11cf-9abc-0080c7e7b78d"), ComImport, TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface IMSWinsockControl
     {
-        [MethodImpl(MethodImplOptions.InternalCall), TypeLibFunc((short) 0x40), DispId(-552)]
+        [MethodImpl(MethodImplOptions.InternalCall), TypeLibFunc(TypeLibFuncFlags.FHidden), DispId(-552)]
         void AboutBox();
         /// <summary>
         /// Both arguments are optional objects marshalled as VARIANTs, so either can be left out
