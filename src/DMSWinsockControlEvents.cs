@@ -4,7 +4,6 @@
  */
 namespace MSWinsockLib
 {
-    using System;
     using System.Reflection;
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;

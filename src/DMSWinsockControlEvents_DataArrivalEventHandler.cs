@@ -3,7 +3,6 @@
  */
 namespace MSWinsockLib
 {
-    using System.Reflection;
     using System.Runtime.InteropServices;
 
     [ComVisible(false)]

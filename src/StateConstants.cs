@@ -3,7 +3,6 @@
  */
 namespace MSWinsockLib
 {
-    using System;
     using System.Runtime.InteropServices;
 
     [Guid("248dd894-bb45-11cf-9abc-0080c7e7b78d")]
