@@ -1,5 +1,5 @@
 /*
- * Runs every job of the library against stand-in controls on loopback. It takes the caller's
+ * Runs every feature of the library against stand-in controls on loopback. It takes the caller's
  * part that the CLR plays on Windows: it finds the event provider from the ComEventInterface
  * attribute and creates it on the control, then subscribes through DMSWinsockControlEvents_Event.
  */

@@ -1,5 +1,5 @@
 /*
- * One test per job of the library, run through the event provider as the example creates it,
+ * One test per feature of the library, run through the event provider as the example creates it,
  * against stand-in controls on a free loopback port.
  */
 namespace MSWinsockLib.Tests
